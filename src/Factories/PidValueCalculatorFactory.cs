@@ -36,7 +36,7 @@ namespace IxbeLor.Libraries.PidCalculator.Factories
             {ComputationType.Custom_0x01_visibility_5002_like, c => new Cust_0x01_visibility_5002(c)},
             {ComputationType.Custom_0x01_visibility_5002_plus_like, c => new Cust_0x01_visibility_5002_plus(c)},
 
-            {ComputationType.BooleanVisibility, c => new BooleanVisibilityPidValueCalculator(c)},
+            {ComputationType.BooleanVisibility, c => new Cust_0x01_visibility_5002(c)},
             {ComputationType.HyperboleCalculation, c => new HyperboleCalculationPidValueCalculator(c)},
             {ComputationType.Custom_0x2147_5031_like, c => new Cust_0x2147_5031(c)},
             {ComputationType.TranspileIntToSingle, c => new TranspileIntToSinglePidValueConverter(c)},

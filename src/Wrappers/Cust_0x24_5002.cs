@@ -108,8 +108,8 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
         }
 
         /// <summary>
-        /// Each linked PID counts only if it appears in items or acqs. Its bit range, though, is
-        /// read from this PID's own bytes, not from the looked-up string.
+        /// Each linked PID counts only if it appears in items or acqs; its bit range is read from
+        /// that looked-up reading.
         /// </summary>
         public override bool IsSupported(byte[] bytesValue, Dictionary<int, string> items, Dictionary<int, string> acqs)
         {
@@ -140,7 +140,7 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
                             continue;
                     }
 
-                    var computedValue = bytesValue.ExtractBits(item.StartBit, item.EndBit);
+                    var computedValue = itemValue.FromHexString().ExtractBits(item.StartBit, item.EndBit);
                     if (item.Predicate == "and")
                         supported = supported && Convert.ToBoolean(computedValue);
                     else if (item.Predicate == "or")

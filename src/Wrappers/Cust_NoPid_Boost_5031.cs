@@ -1,7 +1,6 @@
 using System.Globalization;
 using IxbeLor.Libraries.PidCalculator.Interfaces;
 using IxbeLor.Libraries.PidCalculator.Models;
-using IxbeLor.Libraries.PidCalculator.Strategies;
 
 namespace IxbeLor.Libraries.PidCalculator.Wrappers;
 
