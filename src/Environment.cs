@@ -184,7 +184,7 @@ public class Environment
                 if (!envPid.NeedBufferedCalculation)
                 {
                     // Simple calculation
-                    var calcResult = compute(envPid, dItem.Value, items.ToDictionary(x => x.SubPid, x => x.Value), this.preAcq, dItem.Timestamp);
+                    var calcResult = compute(envPid, dItem.Value, items.GroupBy(x => x.SubPid).ToDictionary(g => g.Key, g => g.First().Value), this.preAcq, dItem.Timestamp);
                     if(!calcResult.HasValue)
                         continue;
                     

@@ -57,6 +57,17 @@ namespace IxbeLor.Libraries.PidCalculator.Tests
         }
 
         [Fact]
+        public void Calculate_KeepsTheFirstReadingOfARepeatedSubPidAndTheOtherResults()
+        {
+            var environment = Create(new Dictionary<int, string>(), 20, 22);
+
+            var results = environment.Calculate(Readings((20, "28"), (22, "80"), (20, "30")));
+
+            Assert.Equal(40, results[20].Single().Value);
+            Assert.Equal("On", results[22].Single().ValueDescription);
+        }
+
+        [Fact]
         public void Calculate_GivesABufferedValueOnlyFromABatchHoldingAllItsSubPids()
         {
             var environment = Create(new Dictionary<int, string>(), 30, 31, 40);
