@@ -268,9 +268,9 @@ public class Environment
 
     private (int, List<PidResult>)? compute(Pid cPid, string value, Dictionary<int, string> items, Dictionary<int, string> pres, int timestamp)
     {
-        // Blank or whitespace-only raw values yield no result at all, so the PID is absent from
-        // the output instead of empty.
-        if (string.IsNullOrEmpty(value.Trim()))
+        // Null, blank or whitespace-only raw values yield no result at all, so the PID is absent
+        // from the output instead of empty.
+        if (string.IsNullOrWhiteSpace(value))
             return null;
 
         var results = new List<PidResult>();

@@ -114,6 +114,34 @@ namespace IxbeLor.Libraries.PidCalculator.Tests
         }
 
         [Fact]
+        public void AndChainedLinks_ShowTheValueOnlyWhenEveryLinkedReadingIsSet()
+        {
+            foreach (var type in new[] { ComputationType.Custom_0x24_5002_like, ComputationType.MultiLinkedCalculation })
+            {
+                var c = Computation(type, 0, 7, 1);
+                c.LinkedPids = new List<LinkedPid> { new LinkedPid { PidId = 5, StartBit = 0, EndBit = 7, Predicate = "and" }, new LinkedPid { PidId = 6, StartBit = 0, EndBit = 7, Predicate = "and" } };
+
+                Assert.Equal(7, Summary(c, "07", new Dictionary<int, string> { { 5, "01" }, { 6, "02" } }).Value);
+                Assert.Null(Summary(c, "07", new Dictionary<int, string> { { 5, "01" }, { 6, "00" } }));
+            }
+        }
+
+        [Fact]
+        public void LinkedScaling_ReadsAnOddLengthLinkedReadingWithALeadingZero()
+        {
+            var c = Computation(ComputationType.Custom_0x0B_5002_like, 0, 7, 1);
+            c.LinkedScaling = new List<LinkedPid> { new LinkedPid { PidId = 5, StartBit = 4, EndBit = 7 } };
+
+            Assert.Equal(150, Summary(c, "05", new Dictionary<int, string> { { 5, "3" } }).Value);
+
+            c = Computation(ComputationType.Custom_0x24_5002_like, 0, 7, 1);
+            c.LinkedScaling = new List<LinkedPid> { new LinkedPid { PidId = 5, StartBit = 0, EndBit = 15 } };
+            c.DecimalDigits = 2;
+
+            Assert.Equal(6.25, Summary(c, "64", new Dictionary<int, string> { { 5, "FFF" } }).Value);
+        }
+
+        [Fact]
         public void Custom5031_FoldsTheRationalValueIntoASignedByte()
         {
             Assert.Equal(-56, Summary(Computation(ComputationType.Custom_0x2147_5031_like, 0, 7, 1, 0, 0, 1), "C8").Value);

@@ -73,8 +73,7 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
 
                     if (rawPid.Value != null)
                     {
-                        // This hex is not zero-padded, so odd-length data goes straight to
-                        // FromHexString.
+                        // FromHexString reads odd-length hex with a leading zero.
                         var bytes = rawPid.Value.FromHexString();
 
                         var multiplierTemp = bytes.ExtractBits(linkedScalingPid.StartBit, linkedScalingPid.EndBit);

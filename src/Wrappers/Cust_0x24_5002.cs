@@ -79,7 +79,7 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
                     {
                         var bytes = rawPid.Value.FromHexString();
 
-                        // The linked hex is decoded without odd-length padding.
+                        // FromHexString reads odd-length linked hex with a leading zero.
                         var multiplierTemp = bytes.ExtractBits(linkedScalingPid.StartBit, linkedScalingPid.EndBit);
 
                         // A non-zero linked field replaces the multiplier with field / 65535.
@@ -115,13 +115,13 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
         {
             try
             {
-                // supported starts false, so an "and" entry can never make it true. Only an "or"
-                // entry with a non-zero field does. Other predicates are ignored.
-                bool supported = false;
+                // supported is unset until the first linked reading, which gives it its own value;
+                // later ones are folded in with "and" or "or". Other predicates are ignored.
+                bool? supported = null;
 
                 // A null or empty items map means unsupported, even when acqs has data.
                 if (items == null || items.Count == 0)
-                    return supported;
+                    return false;
 
                 // With no linked PIDs but some items, the value is supported.
                 if (linkedPids.Count == 0)
@@ -142,12 +142,12 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
 
                     var computedValue = itemValue.FromHexString().ExtractBits(item.StartBit, item.EndBit);
                     if (item.Predicate == "and")
-                        supported = supported && Convert.ToBoolean(computedValue);
+                        supported = (supported ?? true) && Convert.ToBoolean(computedValue);
                     else if (item.Predicate == "or")
-                        supported = supported || Convert.ToBoolean(computedValue);
+                        supported = (supported ?? false) || Convert.ToBoolean(computedValue);
                 }
 
-                return supported;
+                return supported ?? false;
             }
             catch (Exception)
             {

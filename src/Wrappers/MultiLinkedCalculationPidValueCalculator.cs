@@ -77,16 +77,16 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
 
         
         /// <summary>
-        /// Folds the linked readings left to right starting from false, so a leading "and" always
-        /// stays false until an "or" sets it.
+        /// Folds the linked readings left to right, starting from the first one's own value, so
+        /// an "and" chain is true when all its readings are non-zero.
         /// </summary>
         public override bool IsSupported(byte[] bytesValue, Dictionary<int, string> items, Dictionary<int, string> acqs)
         {
             try
             {
-                // The fold starts false: only an "or" entry can make it true, and a later "and"
-                // with a zero reading clears it again.
-                bool addNextPredicate = false;
+                // The fold is unset until the first linked reading, and a later "and" with a zero
+                // reading clears it again.
+                bool? addNextPredicate = null;
 
                 if (items == null || items.Count == 0)
                     return false;
@@ -110,13 +110,13 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
 
                     // Predicates other than exactly "and" or "or" (case included) are ignored.
                     if (item.Predicate == "and")
-                        addNextPredicate = addNextPredicate && Convert.ToBoolean(currLinkedPidBitVal);
+                        addNextPredicate = (addNextPredicate ?? true) && Convert.ToBoolean(currLinkedPidBitVal);
                     else if (item.Predicate == "or")
-                        addNextPredicate = addNextPredicate || Convert.ToBoolean(currLinkedPidBitVal);
+                        addNextPredicate = (addNextPredicate ?? false) || Convert.ToBoolean(currLinkedPidBitVal);
                 }
 
                 // return the final result
-                return addNextPredicate;
+                return addNextPredicate ?? false;
             }
             catch (Exception)
             {
