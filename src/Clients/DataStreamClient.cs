@@ -19,7 +19,7 @@ namespace IxbeLor.Libraries.PidCalculator.Clients
         public bool IsSuccess { get; set; }
         public int ErrorCode { get; set; }
         public string ErrorMessage { get; set; }
-        public List<Models.Pid> Pids { get; set; } = new List<Models.Pid>();
+        public List<Pid> Pids { get; set; } = new List<Pid>();
 
         public Result()
         { }
@@ -27,7 +27,7 @@ namespace IxbeLor.Libraries.PidCalculator.Clients
         /// <summary>
         /// Pids is stored as given, so a null list from deserialization stays null here.
         /// </summary>
-        public Result(List<Models.Pid> pids)
+        public Result(List<Pid> pids)
         {
             IsSuccess = true;
             Pids = pids;
@@ -83,7 +83,7 @@ namespace IxbeLor.Libraries.PidCalculator.Clients
                     }
 
                     var content = await response.Content.ReadAsStringAsync();
-                    return new Result(JsonConvert.DeserializeObject<List<Models.Pid>>(content));
+                    return new Result(JsonConvert.DeserializeObject<List<Pid>>(content));
                 }
                 catch (Exception ex)
                 {

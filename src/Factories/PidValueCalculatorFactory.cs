@@ -14,7 +14,7 @@ namespace IxbeLor.Libraries.PidCalculator.Factories
         /// Maps each computation type to a constructor taking the computation. Both rear spin types
         /// share one calculator class, and None maps to a factory that returns null.
         /// </summary>
-        private static readonly Dictionary<IxbeLor.Libraries.PidCalculator.Models.Enums.ComputationType, Func<Computation,IPidValueCalculator>> _calculatorFactories = new Dictionary<ComputationType, Func<Computation, IPidValueCalculator>>()
+        private static readonly Dictionary<ComputationType, Func<Computation,IPidValueCalculator>> _calculatorFactories = new Dictionary<ComputationType, Func<Computation, IPidValueCalculator>>()
         {
             {ComputationType.Boolean, c => new BooleanPidValueCalculator(c)},
             {ComputationType.Calculation, c => new CalculationPidValueCalculator(c)},
