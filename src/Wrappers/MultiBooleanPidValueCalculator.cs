@@ -51,11 +51,11 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
                 // A zero code is never reported, even if the mapping lists it.
                 if (bits != 0)
                 {
-                    var mappedResult = c.Mapping.FirstOrDefault(m => m.Value == Convert.ToInt32(bits));
+                    var mappedResult = c.Mapping.FirstOrDefault(m => m.Value == bits);
                     if (mappedResult != null)
                     {
-                        result.RawValue = c.Mapping.FirstOrDefault(m => m.Value == Convert.ToInt32(bits))?.Description;
-                        result.ChartLabel = c.Mapping.FirstOrDefault(m => m.Value == Convert.ToInt32(bits))?.ChartLegendLabel ?? string.Empty;
+                        result.RawValue = c.Mapping.FirstOrDefault(m => m.Value == bits)?.Description;
+                        result.ChartLabel = c.Mapping.FirstOrDefault(m => m.Value == bits)?.ChartLegendLabel ?? string.Empty;
                         result.Value = bits;
                         return result;
                     }
