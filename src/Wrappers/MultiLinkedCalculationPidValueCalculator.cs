@@ -86,7 +86,7 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
             {
                 // The fold is unset until the first linked reading, and a later "and" with a zero
                 // reading clears it again.
-                bool? addNextPredicate = null;
+                bool? supported = null;
 
                 if (items == null || items.Count == 0)
                     return false;
@@ -110,13 +110,13 @@ namespace IxbeLor.Libraries.PidCalculator.Wrappers
 
                     // Predicates other than exactly "and" or "or" (case included) are ignored.
                     if (item.Predicate == "and")
-                        addNextPredicate = (addNextPredicate ?? true) && Convert.ToBoolean(currLinkedPidBitVal);
+                        supported = (supported ?? true) && Convert.ToBoolean(currLinkedPidBitVal);
                     else if (item.Predicate == "or")
-                        addNextPredicate = (addNextPredicate ?? false) || Convert.ToBoolean(currLinkedPidBitVal);
+                        supported = (supported ?? false) || Convert.ToBoolean(currLinkedPidBitVal);
                 }
 
                 // return the final result
-                return addNextPredicate ?? false;
+                return supported ?? false;
             }
             catch (Exception)
             {
